@@ -173,6 +173,7 @@ namespace NDIAudioEmbedder
             this.linkLabel1.TabIndex = 43;
             this.linkLabel1.TabStop = true;
             this.linkLabel1.Text = "NDI.newtek.com";
+            this.linkLabel1.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabel1_LinkClicked);
             // 
             // pnlReaStream
             // 
