@@ -13,11 +13,6 @@ namespace NDIAudioEmbedder.Controls
 
         public int NumChannels { get; set; }
 
-        public AudioBars()
-        {
-            DoubleBuffered = true;
-        }
-
         public void SetLevels(float[] levels)
         {
             NumChannels = levels.Length;
