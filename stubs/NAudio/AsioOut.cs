@@ -16,7 +16,7 @@ namespace NAudio.Wave
 
         public static string[] GetDriverNames()
         {
-            return StubDevice.Files().Select(System.IO.Path.GetFileNameWithoutExtension).ToArray();
+            return StubDevice.Names();
         }
 
         public AsioOut(string driverName)

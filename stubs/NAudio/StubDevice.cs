@@ -15,7 +15,12 @@ namespace NAudio.Wave
         private Thread m_thread;
         private volatile bool m_stop;
 
-        public static string[] Files()
+        public static string[] Names()
+        {
+            return Files().Select(Path.GetFileNameWithoutExtension).ToArray();
+        }
+
+        private static string[] Files()
         {
             var folder = Environment.GetEnvironmentVariable("AUDIO_STUB_DIR");
             return folder != null && Directory.Exists(folder)

@@ -8,11 +8,11 @@ namespace NAudio.Wave
     {
         private StubDevice m_device;
 
-        public static int DeviceCount => StubDevice.Files().Length;
+        public static int DeviceCount => StubDevice.Names().Length;
 
         public static WaveInCapabilities GetCapabilities(int devNumber)
         {
-            var device = new StubDevice(System.IO.Path.GetFileNameWithoutExtension(StubDevice.Files()[devNumber]));
+            var device = new StubDevice(StubDevice.Names()[devNumber]);
             return new WaveInCapabilities(device.Name, device.Format.Channels);
         }
 
@@ -24,7 +24,7 @@ namespace NAudio.Wave
 
         public void StartRecording()
         {
-            m_device = new StubDevice(GetCapabilities(DeviceNumber).ProductName);
+            m_device = new StubDevice(StubDevice.Names()[DeviceNumber]);
             var format = m_device.Format;
             var size = m_device.BytesPerSample;
             var frames = WaveFormat.SampleRate / 10;
