@@ -82,18 +82,7 @@ namespace NDIAudioEmbedder.Tests
             Get<ComboBox>(form, "cmbFirstChannelToRecord").SelectedItem = 1;
             Get<ComboBox>(form, "cmbRecordNumChannels").SelectedItem = 2;
 
-            Click(form, "btnStart");
-            WaitFor(() => Records(Output).Count >= 2);
-
-            var frame = Records(Output)[0];
-            Assert.Equal(new[] { 48000, 2, 512 }, frame.Numbers);
-            for (int j = 0; j < 2; j++)
-                for (int i = 0; i < 512; i++)
-                    Assert.Equal(Tone(1 + j, i), frame.Sample(j, i), 1e-3);
-            AssertLevels(form, 2);
-
-            Click(form, "btnStart");
-            Assert.False(File.Exists(Path.Combine(NdiDir, Output + ".ndi")));
+            AssertStreamsTheTone(form, 1, 512);
         }
 
         [Fact]
@@ -122,18 +111,7 @@ namespace NDIAudioEmbedder.Tests
             Get<RadioButton>(form, "radioButton2").Checked = true;
             Get<ComboBox>(form, "cmbWasaPINumChannels").SelectedItem = 2;
 
-            Click(form, "btnStart");
-            WaitFor(() => Records(Output).Count >= 1);
-
-            var frame = Records(Output)[0];
-            Assert.Equal(new[] { 48000, 2, 4800 }, frame.Numbers);
-            for (int j = 0; j < 2; j++)
-                for (int i = 0; i < 4800; i++)
-                    Assert.Equal(Tone(j, i), frame.Sample(j, i), 1e-3);
-            AssertLevels(form, 2);
-
-            Click(form, "btnStart");
-            Assert.False(File.Exists(Path.Combine(NdiDir, Output + ".ndi")));
+            AssertStreamsTheTone(form, 0, 4800);
         }
 
         [Fact]
@@ -257,6 +235,24 @@ namespace NDIAudioEmbedder.Tests
             {
                 Environment.SetEnvironmentVariable("PATH", path);
             }
+        }
+
+        // Start sends frames of 'samples' samples holding the tone's two channels from firstChannel
+        // on, the level bars show them, and Stop takes the source away.
+        private void AssertStreamsTheTone(Form1 form, int firstChannel, int samples)
+        {
+            Click(form, "btnStart");
+            WaitFor(() => Records(Output).Count >= 1);
+
+            var frame = Records(Output)[0];
+            Assert.Equal(new[] { 48000, 2, samples }, frame.Numbers);
+            for (int j = 0; j < 2; j++)
+                for (int i = 0; i < samples; i++)
+                    Assert.Equal(Tone(firstChannel + j, i), frame.Sample(j, i), 1e-3);
+            AssertLevels(form, 2);
+
+            Click(form, "btnStart");
+            Assert.False(File.Exists(Path.Combine(NdiDir, Output + ".ndi")));
         }
 
         private static void AssertLevels(Form1 form, int channels)
