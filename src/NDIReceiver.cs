@@ -86,6 +86,7 @@ namespace NDIAudioEmbedder
         public void Stop()
         {
             m_exitThread = true;
+            m_receiveThread?.Join();
             NDIlib.recv_destroy(m_recvInstancePtr);
             m_recvInstancePtr = IntPtr.Zero;
         }

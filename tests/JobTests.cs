@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using NDIAudioEmbedder.Controls;
@@ -156,6 +157,12 @@ namespace NDIAudioEmbedder.Tests
                 Assert.Equal(new[] { 4, 2, 16 }, frame.Numbers);
                 Assert.Equal(video, frame.Payload);
             }
+
+            // The receiver's Stop returns only once its thread is out of the capture call.
+            var receiver = (NDIReceiver)typeof(StreamPanel).GetField("m_receiver", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Get<StreamPanel>(form, "streamPanel1"));
+            var thread = (Thread)typeof(NDIReceiver).GetField("m_receiveThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(receiver);
+            receiver.Stop();
+            Assert.False(thread.IsAlive);
         }
 
         [Fact]
@@ -172,8 +179,14 @@ namespace NDIAudioEmbedder.Tests
             Get<CheckBox>(form, "chkAutoStart").Checked = true;
             Get<RadioButton>(form, "rdoVideoNDI").Checked = true;
             WaitFor(() => Items(form, "cmbNDISource").Contains("camera"));
+            // The closed panel's source list no longer follows discovery.
+            var finder = (NewTek.NDI.Finder)typeof(StreamPanel).GetField("finder", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Get<StreamPanel>(form, "streamPanel1"));
+            var changes = 0;
+            finder.Sources.CollectionChanged += (s, e) => changes++;
             form.Close();
             File.Delete(Path.Combine(NdiDir, "camera.ndi"));
+            Thread.Sleep(1000);
+            Assert.Equal(0, changes);
 
             form = Open();
             Assert.True(Get<RadioButton>(form, "radioButton2").Checked);
