@@ -141,6 +141,9 @@ namespace NDIAudioEmbedder
 
         protected override void Dispose(bool disposing)
         {
+            m_receiver?.Stop();
+            m_receiver = null;
+            finder?.Dispose();
             if (m_sender != null)
             {
                 m_sender.Stop();
@@ -230,8 +233,8 @@ namespace NDIAudioEmbedder
                 finder = new NewTek.NDI.Finder(showLocalSources: true);
                 Task.Run(() =>
                 {
-                    // Create an NDI source finder
-                    var f = new NewTek.NDI.Finder(showLocalSources: true);
+                    // The panel's NDI source finder
+                    var f = finder;
 
                     // The task runs off the UI thread, so list updates are marshalled through
                     // Invoke.

@@ -100,8 +100,10 @@ namespace NewTek.NDI
         public string Name { get; }
     }
 
-    public class Finder
+    public class Finder : IDisposable
     {
+        private volatile bool m_disposed;
+
         public Finder(bool showLocalSources)
         {
             Poll();
@@ -110,9 +112,15 @@ namespace NewTek.NDI
                 while (true)
                 {
                     Thread.Sleep(500);
+                    if (m_disposed) return;
                     Poll();
                 }
             }) { IsBackground = true, Name = "NdiFinderThread" }.Start();
+        }
+
+        public void Dispose()
+        {
+            m_disposed = true;
         }
 
         public ObservableCollection<Source> Sources { get; } = new ObservableCollection<Source>();
