@@ -17,7 +17,7 @@ namespace NDIAudioEmbedder.Tests
         private const string Output = "NDI Embedder";
 
         [Fact]
-        public void J1_StartOpensTheWindowWithItsTabs()
+        public void StartOpensTheWindowWithItsTabs()
         {
             var form = Open();
 
@@ -27,7 +27,7 @@ namespace NDIAudioEmbedder.Tests
         }
 
         [Fact]
-        public void J2_EachAudioSourceShowsOnlyItsPanel()
+        public void EachAudioSourceShowsOnlyItsPanel()
         {
             var form = Open();
             var panels = new[] { "pnlAsio", "pnlWasapi", "pnlReaStream" };
@@ -40,7 +40,7 @@ namespace NDIAudioEmbedder.Tests
         }
 
         [Fact]
-        public void J3_ChoosingAnAsioDriverOffersItsChannels()
+        public void ChoosingAnAsioDriverOffersItsChannels()
         {
             WriteWav("a-four", 4, 24);
             WriteWav("b-mono", 1, 16);
@@ -58,7 +58,7 @@ namespace NDIAudioEmbedder.Tests
         }
 
         [Fact]
-        public void J4_ChoosingADirectSoundDeviceOffersItsChannelCount()
+        public void ChoosingADirectSoundDeviceOffersItsChannelCount()
         {
             WriteWav("a-four", 4, 24);
             WriteWav("b-mono", 1, 16);
@@ -76,7 +76,7 @@ namespace NDIAudioEmbedder.Tests
         [InlineData(24, false)]
         [InlineData(32, false)]
         [InlineData(32, true)]
-        public void J5_AsioStreamsTheChosenChannelsOfEachSampleType(int bits, bool isFloat)
+        public void AsioStreamsTheChosenChannelsOfEachSampleType(int bits, bool isFloat)
         {
             WriteWav("driver", 4, bits, isFloat);
             var form = Open();
@@ -87,7 +87,7 @@ namespace NDIAudioEmbedder.Tests
         }
 
         [Fact]
-        public void J5_J6_StartRefusesMissingOrImpossibleChoices()
+        public void StartRefusesMissingOrImpossibleChoices()
         {
             var form = Open();
             Assert.Equal(new[] { "Error starting" }, MessageBoxCaptions(() => Click(form, "btnStart")));
@@ -105,7 +105,7 @@ namespace NDIAudioEmbedder.Tests
         }
 
         [Fact]
-        public void J6_DirectSoundStreamsTheDeviceSamples()
+        public void DirectSoundStreamsTheDeviceSamples()
         {
             WriteWav("mic", 2, 16);
             var form = Open();
@@ -116,7 +116,7 @@ namespace NDIAudioEmbedder.Tests
         }
 
         [Fact]
-        public void J7_ReaStreamPacketsOfItsNameGoOutOnceTheBufferIsExceeded()
+        public void ReaStreamPacketsOfItsNameGoOutOnceTheBufferIsExceeded()
         {
             var form = Open();
             Get<RadioButton>(form, "radioButton3").Checked = true;
@@ -139,7 +139,7 @@ namespace NDIAudioEmbedder.Tests
         }
 
         [Fact]
-        public void J8_TheChosenNdiSourcesVideoIsResentBesideTheAudio()
+        public void TheChosenNdiSourcesVideoIsResentBesideTheAudio()
         {
             WriteWav("mic", 1, 16);
             var video = Enumerable.Range(0, 32).Select(b => (byte)b).ToArray();
@@ -166,7 +166,7 @@ namespace NDIAudioEmbedder.Tests
         }
 
         [Fact]
-        public void J9_SettingsAreKeptAndAutostartStreamsAtLaunch()
+        public void SettingsAreKeptAndAutostartStreamsAtLaunch()
         {
             WriteWav("a", 2, 16);
             WriteWav("b", 2, 16);
@@ -198,7 +198,7 @@ namespace NDIAudioEmbedder.Tests
         }
 
         [Fact]
-        public void J10_AddingAStreamIsProOnlyAndAddedStreamsAreSaved()
+        public void AddingAStreamIsProOnlyAndAddedStreamsAreSaved()
         {
             var form = Open();
             var tabs = Get<TabControl>(form, "tabControl1");
@@ -225,7 +225,7 @@ namespace NDIAudioEmbedder.Tests
         }
 
         [Fact]
-        public void J11_TheLinkOpensTheNdiSite()
+        public void TheLinkOpensTheNdiSite()
         {
             // Mono's shell execute first looks for the URL as a program on PATH: one stands there
             // and notes that it ran.
