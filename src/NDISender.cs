@@ -73,11 +73,11 @@ namespace NDIAudioEmbedder
                 else if (m_recordType == "WASAPI")
                 {
                     m_curMaxSamples = 4000;
-                    m_audioFrame = new AudioFrame(4000, 48000, m_numChannels); 
+                    m_audioFrame = new AudioFrame(m_curMaxSamples, 48000, m_numChannels);
                     m_waveIn = new WaveIn();
                     m_waveIn.DeviceNumber = Convert.ToInt32(m_audioDriver);
                     m_waveIn.WaveFormat = new WaveFormat(48000, 16, m_numChannels);
-                    m_waveIn.DataAvailable += M_waveIn_DataAvailable; ;
+                    m_waveIn.DataAvailable += M_waveIn_DataAvailable;
                     m_waveIn.StartRecording();
                 }
                 else if (m_recordType == "REASTREAM")
@@ -155,7 +155,6 @@ namespace NDIAudioEmbedder
                         float[] channelLevels = new float[numchannels];
                         unsafe
                         {
-                            byte* p = (byte*)m_audioFrame.AudioBuffer.ToPointer();
                             float* d = (float*)m_audioFrame.AudioBuffer.ToPointer();
                             for (int j = 0; j < numchannels; j++)
                             {
@@ -168,8 +167,7 @@ namespace NDIAudioEmbedder
                                     sum += sample * sample;
 
                                 }
-                                var val = (float)Math.Sqrt(sum / numSamples);
-                                channelLevels[j] = val;
+                                channelLevels[j] = (float)Math.Sqrt(sum / numSamples);
 
                             }
                         }
@@ -210,12 +208,10 @@ namespace NDIAudioEmbedder
                     for (int i = 0; i < samples; i++)
                     {
                         var offset = i * step + j * 2;
-                        var value = ((short)(e.Buffer[offset + 1] << 8 | e.Buffer[offset + 0])) / 32768.0f;
-                        d[i] = value;
+                        d[i] = ((short)(e.Buffer[offset + 1] << 8 | e.Buffer[offset + 0])) / 32768.0f;
                         sum += d[i] * d[i];
                     }
-                    var val = (float)Math.Sqrt(sum / samples);
-                    channelLevels[j] = val;
+                    channelLevels[j] = (float)Math.Sqrt(sum / samples);
                 }
             }
             OnAudio?.Invoke(channelLevels);
@@ -230,9 +226,8 @@ namespace NDIAudioEmbedder
 
         public unsafe void CopySamplesToAudioFrame(AsioAudioAvailableEventArgs e)
         {
-            int numchannels = m_numChannels;
             int audioSamples = e.SamplesPerBuffer;
-            float[] channelLevels = new float[numchannels];
+            float[] channelLevels = new float[m_numChannels];
             if (audioSamples > m_curMaxSamples)
             {
                 m_audioFrame = new AudioFrame(audioSamples, 48000, m_numChannels);
@@ -277,7 +272,7 @@ namespace NDIAudioEmbedder
                 {
                     for (int i = 0; i < audioSamples; i++)
                     {
-                        d[i] = *(((float*)((int*)e.InputBuffers[j]) + i));
+                        d[i] = ((float*)e.InputBuffers[j])[i];
                         sum += d[i] * d[i];
                     }
                 }
@@ -285,8 +280,7 @@ namespace NDIAudioEmbedder
                 {
                     throw new NotImplementedException(String.Format("ASIO Sample Type {0} not supported", e.AsioSampleType));
                 }
-                var val = (float)Math.Sqrt(sum / audioSamples);
-                channelLevels[j] = val;
+                channelLevels[j] = (float)Math.Sqrt(sum / audioSamples);
             }
             OnAudio?.Invoke(channelLevels);
         }
