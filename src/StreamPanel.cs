@@ -233,16 +233,13 @@ namespace NDIAudioEmbedder
                 finder = new NewTek.NDI.Finder(showLocalSources: true);
                 Task.Run(() =>
                 {
-                    // The panel's NDI source finder
-                    var f = finder;
-
                     // The task runs off the UI thread, so list updates are marshalled through
                     // Invoke.
                     cmbNDISource.Invoke(new MethodInvoker(() =>
                     {
                         object selValue = cmbNDISource.SelectedItem;
                         cmbNDISource.Items.Clear();
-                        var items = f.Sources.Select(x => x.Name).ToArray();
+                        var items = finder.Sources.Select(x => x.Name).ToArray();
                         cmbNDISource.Items.AddRange(items);
                         // A selected name that discovery does not list is kept, so a restored
                         // source survives each refresh. If there is no selection, the first
@@ -257,13 +254,13 @@ namespace NDIAudioEmbedder
                         if (cmbNDISource.SelectedIndex == -1 && cmbNDISource.Items.Count > 0) cmbNDISource.SelectedIndex = 0;
                     }));
 
-                    f.Sources.CollectionChanged += (s, ev) =>
+                    finder.Sources.CollectionChanged += (s, ev) =>
                     {
                         cmbNDISource.Invoke(new MethodInvoker(() =>
                         {
                             object selValue = cmbNDISource.SelectedItem;
                             cmbNDISource.Items.Clear();
-                            var items = f.Sources.Select(x => x.Name).ToArray();
+                            var items = finder.Sources.Select(x => x.Name).ToArray();
                             cmbNDISource.Items.AddRange(items);
                             if (selValue != null && Array.IndexOf(items, selValue as string) < 0)
                             {
